@@ -188,6 +188,8 @@ namespace Lannetra.Components.PropertyStore.Tests
             store.CreateProperty("Release", new Version(2, 1, 3));
             store.CreateProperty("Gone", 1).Delete();
             var written = store.GetProperty("Count").GetValue("a");
+            store.GetProperty("Flag").SetValue("saved", false);
+            Assert.Contains("saved", File.ReadAllText(Path.Combine(folder, name + ".xml")));
             PropertyStoreFactory.CloseInstance(name);
 
             var reopened = PropertyStoreFactory.CreateInstance(name, folder);
