@@ -1,6 +1,7 @@
 /*
  * The critical-action list, kept in the store CriticalActionList of a temporary folder: register,
- * query and end an action, the refusals, and the argument checks of both register forms.
+ * query and end an action, its expiry after the timeout, the refusals, and the argument checks of
+ * both register forms.
  */
 using System;
 using Lannetra.Components.PropertyStore.Implementation;
@@ -21,6 +22,9 @@ namespace Lannetra.Components.PropertyStore.Tests
             Assert.Equal(CriticalActionRegistrationResult.ActionRegisteredSuccessful, list.TryRegisterCriticalAction2(folder, "backup", 30));
             Assert.True(list.IsAnyCriticalActionRegistered(folder));
             Assert.Null(PropertyStoreFactory.GetInstance("CriticalActionList"));
+            var expires = PropertyStoreFactory.CreateInstance("CriticalActionList", folder).GetProperty("CriticalActions").GetValue("backup").Expired;
+            PropertyStoreFactory.CloseInstance("CriticalActionList");
+            Assert.InRange(expires.Value, DateTime.UtcNow.AddMinutes(29), DateTime.UtcNow.AddMinutes(30));
             Assert.True(new CriticalActionList().IsAnyCriticalActionRegistered(folder));
             Assert.Equal(CriticalActionRegistrationResult.ActionAlreadyRegistered, list.TryRegisterCriticalAction(folder, "backup", TimeSpan.FromHours(1)));
 

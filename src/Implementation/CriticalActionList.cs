@@ -3,7 +3,7 @@
  * CriticalActionList in a folder the caller gives. Each call takes a per-object lock, fetches the
  * open store or creates it, works on it and disposes it in a finally block. Registering is refused
  * while the boolean ConcurrentMigration property is true; otherwise the identifier is stored as a
- * true value under the CriticalActions property. Ending deletes that value, and the query asks for
+ * true value under the CriticalActions property, expiring after the timeout. Ending deletes that value, and the query asks for
  * an aggregated value across the property's paths. Register rethrows unexpected errors, end logs
  * and swallows them, and the query reports true on failure.
  */
@@ -117,7 +117,7 @@ namespace Lannetra.Components.PropertyStore.Implementation
                     }
 
                     // Register the action
-                    if (criticalActionsProperty.SetValue(identifyer, true))
+                    if (criticalActionsProperty.SetValue(PropertyValue.Create(identifyer, true, null, timeout)))
                     {
                         ValvavelLogger.Info("TryRegisterCriticalAction: Action '{0}' registered successfully with timeout '{1}'", identifyer, timeout);
                         return CriticalActionRegistrationResult.ActionRegisteredSuccessful;
