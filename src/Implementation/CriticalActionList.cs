@@ -3,9 +3,9 @@
  * CriticalActionList in a folder the caller gives. Each call takes a per-object lock, fetches the
  * open store or creates it, works on it and disposes it in a finally block. Registering is refused
  * while the boolean ConcurrentMigration property is true; otherwise the identifier is stored as a
- * true value under the CriticalActions property, expiring after the timeout. Ending deletes that value, and the query asks for
- * an aggregated value across the property's paths. Register rethrows unexpected errors, end logs
- * and swallows them, and the query reports true on failure.
+ * true value under the CriticalActions property, expiring after the timeout. Ending deletes that
+ * value, and the query asks for an aggregated value across the property's paths. Register rethrows
+ * unexpected errors, end logs and swallows them, and the query reports true on failure.
  */
 using System;
 using System.Runtime.InteropServices;
