@@ -54,20 +54,19 @@ namespace Lannetra.Components.PropertyStore.Implementation
         }
 
         /// <summary>
-        /// COM entry taking whole minutes, so 30 becomes a 30-minute TimeSpan; the global qualifier
-        /// stops the name PropertyStore from resolving to the enclosing namespace.
+        /// COM entry taking whole minutes, so 30 becomes a 30-minute TimeSpan.
         /// </summary>
-        public global::PropertyStore.Interfaces.COM.CriticalActionRegistrationResult TryRegisterCriticalAction2(string pathToPropertyStore, string identifier, int timeoutInMinutes)
+        public CriticalActionRegistrationResult TryRegisterCriticalAction2(string pathToPropertyStore, string identifier, int timeoutInMinutes)
         {
             return TryRegisterCriticalAction(pathToPropertyStore, identifier, TimeSpan.FromMinutes(timeoutInMinutes));
         }
 
-        public CriticalActionRegistrationResult TryRegisterCriticalAction(string pathToPerpertyStore, string identifyer, TimeSpan timeout)
+        public CriticalActionRegistrationResult TryRegisterCriticalAction(string pathToPropertyStore, string identifier, TimeSpan timeout)
         {
-            if (string.IsNullOrWhiteSpace(identifyer))
+            if (string.IsNullOrWhiteSpace(identifier))
             {
-                ValvavelLogger.Error("TryRegisterCriticalAction: identifyer is null or empty");
-                throw new ArgumentNullException("identifyer");
+                ValvavelLogger.Error("TryRegisterCriticalAction: identifier is null or empty");
+                throw new ArgumentNullException("identifier");
             }
 
             // Bounds are inclusive: 15 minutes and 12 hours pass, while 14 minutes or 12 hours and
@@ -83,7 +82,7 @@ namespace Lannetra.Components.PropertyStore.Implementation
                 IPropertyStore propertyStore = null;
                 try
                 {
-                    propertyStore = GetPropertyStore(pathToPerpertyStore);
+                    propertyStore = GetPropertyStore(pathToPropertyStore);
 
                     // Check if ConcurrentMigration is active
                     var concurrentMigrationProperty = propertyStore.GetProperty(ConcurrentMigrationPropertyName);
@@ -95,7 +94,7 @@ namespace Lannetra.Components.PropertyStore.Implementation
                         var concurrentMigrationValue = concurrentMigrationProperty.GetValue();
                         if (concurrentMigrationValue != null && concurrentMigrationValue.PropertyType == typeof(bool) && (bool)concurrentMigrationValue)
                         {
-                            ValvavelLogger.Info("TryRegisterCriticalAction: Cannot register action '{0}' - concurrent migration is running", identifyer);
+                            ValvavelLogger.Info("TryRegisterCriticalAction: Cannot register action '{0}' - concurrent migration is running", identifier);
                             return CriticalActionRegistrationResult.ConcurrentBackupInProcess;
                         }
                     }
@@ -106,33 +105,33 @@ namespace Lannetra.Components.PropertyStore.Implementation
                         PropertyValue.Create(null, false, "List of running critical actions"));
 
                     // Check if action is already registered
-                    var existingValue = criticalActionsProperty.GetValue(identifyer);
+                    var existingValue = criticalActionsProperty.GetValue(identifier);
                     // Each identifier is a path under CriticalActions whose value is true while
                     // the action runs, with false as the property's default. A stored false or a
                     // non-bool value counts as not registered and gets overwritten.
                     if (existingValue != null && existingValue.PropertyType == typeof(bool) && (bool)existingValue)
                     {
-                        ValvavelLogger.Warn("TryRegisterCriticalAction: Action '{0}' is already registered", identifyer);
+                        ValvavelLogger.Warn("TryRegisterCriticalAction: Action '{0}' is already registered", identifier);
                         return CriticalActionRegistrationResult.ActionAlreadyRegistered;
                     }
 
                     // Register the action
-                    if (criticalActionsProperty.SetValue(PropertyValue.Create(identifyer, true, null, timeout)))
+                    if (criticalActionsProperty.SetValue(PropertyValue.Create(identifier, true, null, timeout)))
                     {
-                        ValvavelLogger.Info("TryRegisterCriticalAction: Action '{0}' registered successfully with timeout '{1}'", identifyer, timeout);
+                        ValvavelLogger.Info("TryRegisterCriticalAction: Action '{0}' registered successfully with timeout '{1}'", identifier, timeout);
                         return CriticalActionRegistrationResult.ActionRegisteredSuccessful;
                     }
                     else
                     {
                         // A false return from SetValue is reported as RegistrationFailed, not as
                         // an exception.
-                        ValvavelLogger.Error("TryRegisterCriticalAction: Failed to set property value for action '{0}'", identifyer);
+                        ValvavelLogger.Error("TryRegisterCriticalAction: Failed to set property value for action '{0}'", identifier);
                         return CriticalActionRegistrationResult.RegistrationFailed;
                     }
                 }
                 catch (Exception x)
                 {
-                    ValvavelLogger.Error(x, "TryRegisterCriticalAction: Failed to register action '{0}': {1}", identifyer, x.Message);
+                    ValvavelLogger.Error(x, "TryRegisterCriticalAction: Failed to register action '{0}': {1}", identifier, x.Message);
                     // Unexpected errors are logged with the identifier and rethrown, and the
                     // finally block still disposes the store.
                     throw;
@@ -151,12 +150,12 @@ namespace Lannetra.Components.PropertyStore.Implementation
         /// identifier only logs a warning, and any exception is logged and swallowed, so callers
         /// get no error signal.
         /// </summary>
-        public void EndCriticalAction(string pathToPropertyStore, string identifyer)
+        public void EndCriticalAction(string pathToPropertyStore, string identifier)
         {
-            if (string.IsNullOrWhiteSpace(identifyer))
+            if (string.IsNullOrWhiteSpace(identifier))
             {
-                ValvavelLogger.Error("EndCriticalAction: identifyer is null or empty");
-                throw new ArgumentNullException("identifyer");
+                ValvavelLogger.Error("EndCriticalAction: identifier is null or empty");
+                throw new ArgumentNullException("identifier");
             }
 
             lock (_lock)
@@ -169,24 +168,24 @@ namespace Lannetra.Components.PropertyStore.Implementation
                     var criticalActionsProperty = propertyStore.GetProperty(CriticalActionsPropertyName);
                     if (criticalActionsProperty == null || !criticalActionsProperty.Valid)
                     {
-                        ValvavelLogger.Warn("EndCriticalAction: No critical actions property found for action '{0}'", identifyer);
+                        ValvavelLogger.Warn("EndCriticalAction: No critical actions property found for action '{0}'", identifier);
                         return;
                     }
 
                     // DeleteValue removes the identifier's path entirely instead of setting it to
                     // false.
-                    if (criticalActionsProperty.DeleteValue(identifyer))
+                    if (criticalActionsProperty.DeleteValue(identifier))
                     {
-                        ValvavelLogger.Info("EndCriticalAction: Action '{0}' removed successfully", identifyer);
+                        ValvavelLogger.Info("EndCriticalAction: Action '{0}' removed successfully", identifier);
                     }
                     else
                     {
-                        ValvavelLogger.Warn("EndCriticalAction: Action '{0}' was not found or could not be deleted", identifyer);
+                        ValvavelLogger.Warn("EndCriticalAction: Action '{0}' was not found or could not be deleted", identifier);
                     }
                 }
                 catch (Exception x)
                 {
-                    ValvavelLogger.Error(x, "EndCriticalAction: Failed to remove action '{0}': {1}", identifyer, x.Message);
+                    ValvavelLogger.Error(x, "EndCriticalAction: Failed to remove action '{0}': {1}", identifier, x.Message);
                 }
                 finally
                 {
@@ -199,14 +198,14 @@ namespace Lannetra.Components.PropertyStore.Implementation
         /// Answers by asking for an aggregated value over the path "{.*}"; a missing or invalid
         /// CriticalActions property means false.
         /// </summary>
-        public bool IsAnyCriticalActionRegistered(string pathToPerpertyStore)
+        public bool IsAnyCriticalActionRegistered(string pathToPropertyStore)
         {
             lock (_lock)
             {
                 IPropertyStore propertyStore = null;
                 try
                 {
-                    propertyStore = GetPropertyStore(pathToPerpertyStore);
+                    propertyStore = GetPropertyStore(pathToPropertyStore);
 
                     var criticalActionsProperty = propertyStore.GetProperty(CriticalActionsPropertyName);
                     if (criticalActionsProperty == null || !criticalActionsProperty.Valid)
