@@ -51,14 +51,14 @@ namespace Lannetra.Components.PropertyStore
             AddEventHandlers(false);
         }
 
-        private void AddEventHandlers(bool addvise)
+        private void AddEventHandlers(bool advise)
         {
             var properties = _properties;
             if (properties != null)
             {
                 foreach (var p in properties)
                 {
-                    if (addvise)
+                    if (advise)
                     {
                         p.PropertyChanged += OnPropertyChanged;
                     }
@@ -73,7 +73,7 @@ namespace Lannetra.Components.PropertyStore
                 var propertyStore = PropertyStoreFactory.GetInstance(_propertyStoreName);
                 if (propertyStore != null)
                 {
-                    if (addvise)
+                    if (advise)
                     {
                         // In name mode the change event of the whole store is watched, so any
                         // property change triggers a recheck.
