@@ -41,7 +41,7 @@ namespace Lannetra.Components.PropertyStore
         /// The COM property is a non-nullable DateTime, so a value without expiry reports year 1,
         /// January 1 (DateTime.MinValue).
         /// </summary>
-        DateTime IPropertyValue.Expired { get { return Expired != null ? Expired.Value : new DateTime(1, 1, 1); } }
+        DateTime IPropertyValue.Expired { get { return Expired != null ? Expired.Value : DateTime.MinValue; } }
         DateTime IPropertyValue.Modified { get { return Modified; } }
         string IPropertyValue.MachineName { get { return MachineName; } }
         string IPropertyValue.UserName { get { return UserName; } }
@@ -130,19 +130,19 @@ namespace Lannetra.Components.PropertyStore
             return new PropertyValueT<Version>(path, value, description, expired != null ? DateTime.UtcNow + expired : null);
         }
 
-        private static T2 ImplicitOperator<T2>(PropertyValue value)
+        private static T ImplicitOperator<T>(PropertyValue value)
         {
             if (value == null)
             {
                 throw new ArgumentNullException("value");
             }
             // Matching uses the exact generic type, so no numeric widening or parsing is tried.
-            var pvt = value as PropertyValueT<T2>;
+            var pvt = value as PropertyValueT<T>;
             if (pvt != null)
             {
                 return pvt.ValueT;
             }
-            throw new InvalidCastException(string.Format(CultureInfo.InvariantCulture, "Unable to cast from type '{0}' to '{1}'", value.PropertyType.Name, typeof(T2).Name));
+            throw new InvalidCastException(string.Format(CultureInfo.InvariantCulture, "Unable to cast from type '{0}' to '{1}'", value.PropertyType.Name, typeof(T).Name));
         }
     }
 
