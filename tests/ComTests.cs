@@ -46,7 +46,7 @@ namespace Lannetra.Components.PropertyStore.Tests
             Assert.Equal("five", value.Description);
             Assert.InRange(value.Expired, DateTime.UtcNow.AddSeconds(50), DateTime.UtcNow.AddSeconds(61));
             Assert.True(count.SetIntValue2("b", 6, null, 0));
-            Assert.Equal(new DateTime(1, 1, 1), count.GetValue2("b").Expired);
+            Assert.Equal(DateTime.MinValue, count.GetValue2("b").Expired);
             Assert.False(count.SetStringValue("text"));
 
             Assert.Null(store.CreateVersionProperty2("Release", "r", "not a version", null, 0));

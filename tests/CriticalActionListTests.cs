@@ -6,7 +6,7 @@
 using System;
 using Lannetra.Components.PropertyStore.Implementation;
 using Xunit;
-using global::PropertyStore.Interfaces.COM;
+using PropertyStore.Interfaces.COM;
 
 namespace Lannetra.Components.PropertyStore.Tests
 {
